@@ -4,8 +4,7 @@ using System.Runtime.Serialization;
 namespace Sage50Helper
 {
     /// <summary>
-    /// What every operation returns: Message holds the reason when Success is false, Records what a
-    /// Get read.
+    /// Message is the reason a call failed; Records is what a Get read.
     /// </summary>
     [DataContract]
     public class SageAPIResult

@@ -33,7 +33,7 @@ namespace Sage50API
             // The helper takes positional arguments of the same types, so the order in this list
             // decides which value reaches which field.
             return Sage50APIHelper.PostSupplier
-            (key, isInsert, accountRef, name, address1, address2, address3, address4, address5, contactName, telephone, telephone2, terms, fax, deptNumber, defTaxCode, defNomCode, vatRegNumber, currency, countryCode, creditLimit, termsAgreedFlag);
+            (key, isInsert, accountRef, name, address1, address2, address3, address4, address5, contactName, telephone, telephone2, fax, terms, deptNumber, defTaxCode, defNomCode, vatRegNumber, currency, countryCode, creditLimit, termsAgreedFlag);
         }
 
         public SageAPIResult PostCustomer(

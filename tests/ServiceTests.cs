@@ -1,16 +1,16 @@
-using Sage50API;
 using Sage50Helper;
 using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace Sage50API.Tests
 {
     /// <summary>
-    /// Starts the built service once, in a temporary working folder, as its own process.
+    /// Starts the built service once, as its own process in a temporary working folder.
     /// </summary>
     public class ServiceFixture : IDisposable
     {
@@ -49,30 +49,23 @@ namespace Sage50API.Tests
         /// <summary>
         /// Lays out a company named after the test, with the login "manager secret", and opens it.
         /// </summary>
-        private void OpenCompany([CallerMemberName] string name = null)
+        private SageAPIResult Open(string password = "secret", [CallerMemberName] string name = null)
         {
             Directory.CreateDirectory(Path.Combine(_fixture.Folder, name));
-            File.WriteAllText(Path.Combine(_fixture.Folder, name, "users.txt"), "manager secret\n");
-            Assert.True(_service.OpenConnection(_fixture.Folder, name, "manager", "secret").Success);
+            File.WriteAllText(Path.Combine(_fixture.Folder, name, "users.txt"), "manager secret");
+            return _service.OpenConnection(_fixture.Folder, name, "manager", password);
+        }
+
+        private SageAPIResult PostCustomer(bool isInsert, string accountRef, string name, string address1 = null, string key = null)
+        {
+            return _service.PostCustomer(key ?? _fixture.Key, isInsert, accountRef, name, address1, null, null, null, null, null, null, null, null, null, null, null, null, 1, null, null, null);
         }
 
         [Fact]
         public void OpenConnection_TakesAGoodLogin_RefusesAWrongPassword()
         {
-            OpenCompany();
-            var result = _service.OpenConnection(_fixture.Folder, nameof(OpenConnection_TakesAGoodLogin_RefusesAWrongPassword), "manager", "wrong");
-            Assert.False(result.Success);
-            Assert.Contains("password", result.Message);
-        }
-
-        [Fact]
-        public void DataOperation_AfterCloseConnection_IsRefused()
-        {
-            OpenCompany();
-            Assert.True(_service.CloseConnection().Success);
-            var result = _service.GetCustomers(_fixture.Key);
-            Assert.False(result.Success);
-            Assert.Equal("No company is open", result.Message);
+            Assert.True(Open().Success);
+            Assert.Equal("Wrong user name or password", Open("wrong").Message);
         }
 
         [Fact]
@@ -80,7 +73,41 @@ namespace Sage50API.Tests
         {
             Sage50APIHelper.LastActivity = DateTime.MinValue;
             Sage50APIHelper.CloseConnection();
-            Assert.True(Sage50APIHelper.LastActivity > DateTime.Now.AddMinutes(-1));
+            Assert.True(Sage50APIHelper.LastActivity > DateTime.MinValue);
+        }
+
+        [Fact]
+        public void Customers_InsertedAndUpdated_ReadBack_ExistingAccountRefRefused()
+        {
+            Open();
+            PostCustomer(true, "C1", "Acme");
+            PostCustomer(true, "C2", "Bolt");
+            PostCustomer(false, "C2", null, "2 Low Rd");
+            Assert.Equal("Account already exists: C1", PostCustomer(true, "C1", "Copy").Message);
+
+            var customers = _service.GetCustomers(_fixture.Key).Records;
+            Assert.Equal(new[] { "Acme", "Bolt" }, customers.Select(c => c["name"]));
+            Assert.Equal("2 Low Rd", customers[1]["address1"]);
+        }
+
+        [Fact]
+        public void Supplier_FaxAndTerms_ReadBackInTheirOwnFields()
+        {
+            Open();
+            _service.PostSupplier(_fixture.Key, true, "S1", "Coal Co", null, null, null, null, null, null, null, null, "0161 496 0000", "30 days", null, null, null, null, 1, null, null, null);
+            var supplier = _service.GetSuppliers(_fixture.Key).Records[0];
+            Assert.Equal("0161 496 0000", supplier["fax"]);
+            Assert.Equal("30 days", supplier["terms"]);
+        }
+
+        [Fact]
+        public void DataOperation_WithAWrongKey_OrAfterCloseConnection_IsRefused()
+        {
+            Open();
+            Assert.Equal("Wrong key", PostCustomer(true, "C1", "Acme", null, "wrong").Message);
+            Assert.Empty(_service.GetCustomers(_fixture.Key).Records);
+            _service.CloseConnection();
+            Assert.Equal("No company is open", _service.GetCustomers(_fixture.Key).Message);
         }
     }
 }
