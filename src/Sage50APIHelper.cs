@@ -4,28 +4,24 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace Sage50Helper
 {
     /// <summary>
-    /// Holds the one open company for every client. A failure comes back as a result with Success
-    /// false and the reason in Message, never as a fault.
+    /// Holds the one open company for every client. A failure is a result giving the reason, never a
+    /// fault.
     /// </summary>
     public static class Sage50APIHelper
     {
         public static DateTime LastActivity;
 
-        private static readonly object _lock = new object();
         private static Company _company;
 
         /// <summary>
-        /// Named and ordered as PostSupplier's parameters.
+        /// An account's fields: PostSupplier's parameters after key and isInsert.
         /// </summary>
-        private static readonly string[] _accountFields =
-        {
-            "accountRef", "name", "address1", "address2", "address3", "address4", "address5", "contactName", "telephone", "telephone2", "fax", "terms",
-            "deptNumber", "defTaxCode", "defNomCode", "vatRegNumber", "currency", "countryCode", "creditLimit", "termsAgreedFlag"
-        };
+        private static readonly string[] _accountFields = typeof(Sage50APIHelper).GetMethod("PostSupplier").GetParameters().Skip(2).Select(p => p.Name).ToArray();
 
         public static SageAPIResult OpenConnection(string applicationInstallPath, string companyName, string sageLoginUserName, string sageLoginPassword)
         {
@@ -53,7 +49,7 @@ namespace Sage50Helper
         public static SageAPIResult GetSuppliers(string key)
         { return Run(key, () => _company.Read("suppliers")); }
         public static SageAPIResult GetTransactions(string key)
-        { return Run(key, () => throw new NotImplementedException()); }
+        { return Run(key, () => _company.Read("transactions")); }
 
         public static SageAPIResult PostSupplier(
             string key, bool isInsert, string accountRef, string name, string address1, string address2, string address3, string address4, string address5, string contactName, string telephone, string telephone2, string fax, string terms,
@@ -72,7 +68,26 @@ namespace Sage50Helper
         }
 
         public static SageAPIResult PostTransaction(string key, List<string> headerColumns, List<string> itemArray, SageConstants.TransactionCategory transactionCategory, bool logTransaction)
-        { return Run(key, () => throw new NotImplementedException()); }
+        {
+            return Run(key, () =>
+            {
+                var accounts = _company.Read(transactionCategory.ToString().StartsWith("Sales") ? "customers" : "suppliers");
+                var transactions = _company.Read("transactions");
+                foreach (var item in itemArray)
+                {
+                    var transaction = new Dictionary<string, string> { { "transactionCategory", transactionCategory.ToString() } };
+                    for (int i = 0; i < headerColumns.Count; i++)
+                        transaction[headerColumns[i]] = item.Split(',')[i];
+                    if (!accounts.Exists(a => a["accountRef"] == transaction["accountRef"]))
+                        throw new Exception("No such account: " + transaction["accountRef"]);
+                    transactions.Add(transaction);
+                }
+                _company.Write("transactions", transactions);
+                if (logTransaction)
+                    File.AppendAllLines("Transactions.log", itemArray.Select(item => DateTime.Now + ", " + transactionCategory + ", " + item));
+                return null;
+            });
+        }
 
         /// <summary>
         /// Adds (isInsert) or updates the ledger's account whose accountRef is values[0]. The values
@@ -97,25 +112,22 @@ namespace Sage50Helper
         }
 
         /// <summary>
-        /// Refuses a wrong key, then a call with no open company; else runs one operation at a time.
+        /// Refuses a wrong key, then a call with no open company; else runs the operation.
         /// </summary>
         private static SageAPIResult Run(string key, Func<List<Dictionary<string, string>>> operation)
         {
             if (key != ConfigurationManager.AppSettings["ApiKey"])
                 return Fail("Wrong key");
             LastActivity = DateTime.Now;
-            lock (_lock)
+            if (_company == null)
+                return Fail("No company is open");
+            try
             {
-                if (_company == null)
-                    return Fail("No company is open");
-                try
-                {
-                    return new SageAPIResult { Success = true, Records = operation() };
-                }
-                catch (Exception e)
-                {
-                    return Fail(e.Message);
-                }
+                return new SageAPIResult { Success = true, Records = operation() };
+            }
+            catch (Exception e)
+            {
+                return Fail(e.Message);
             }
         }
 

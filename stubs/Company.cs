@@ -1,6 +1,5 @@
-// Stand-in for Sage 50 Accounts, which runs only on Windows and can't be had here. A company is the
-// folder <applicationInstallPath>/<companyName>: users.txt holds its logins as "user password"
-// lines, and each ledger is one file in it, read and written whole.
+// Stand-in for Sage 50 Accounts, which runs only on Windows: a company is a folder, its logins the
+// "user password" lines of users.txt in it, and each ledger one file there, read and written whole.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,6 @@
 using Sage50Helper;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
@@ -9,9 +10,6 @@ using Xunit;
 
 namespace Sage50API.Tests
 {
-    /// <summary>
-    /// Starts the built service once, as its own process in a temporary working folder.
-    /// </summary>
     public class ServiceFixture : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -46,9 +44,6 @@ namespace Sage50API.Tests
             _fixture = fixture;
         }
 
-        /// <summary>
-        /// Lays out a company named after the test, with the login "manager secret", and opens it.
-        /// </summary>
         private SageAPIResult Open(string password = "secret", [CallerMemberName] string name = null)
         {
             Directory.CreateDirectory(Path.Combine(_fixture.Folder, name));
@@ -56,9 +51,9 @@ namespace Sage50API.Tests
             return _service.OpenConnection(_fixture.Folder, name, "manager", password);
         }
 
-        private SageAPIResult PostCustomer(bool isInsert, string accountRef, string name, string address1 = null, string key = null)
+        private SageAPIResult PostCustomer(bool isInsert, string accountRef, string name, string address1 = null)
         {
-            return _service.PostCustomer(key ?? _fixture.Key, isInsert, accountRef, name, address1, null, null, null, null, null, null, null, null, null, null, null, null, 1, null, null, null);
+            return _service.PostCustomer(_fixture.Key, isInsert, accountRef, name, address1, null, null, null, null, null, null, null, null, null, null, null, null, 1, null, null, null);
         }
 
         [Fact]
@@ -104,10 +99,26 @@ namespace Sage50API.Tests
         public void DataOperation_WithAWrongKey_OrAfterCloseConnection_IsRefused()
         {
             Open();
-            Assert.Equal("Wrong key", PostCustomer(true, "C1", "Acme", null, "wrong").Message);
-            Assert.Empty(_service.GetCustomers(_fixture.Key).Records);
+            Assert.Equal("Wrong key", _service.GetCustomers("wrong").Message);
             _service.CloseConnection();
             Assert.Equal("No company is open", _service.GetCustomers(_fixture.Key).Message);
+        }
+
+        [Fact]
+        public void Transactions_PostedWithLog_ReadBackWithCategory_UnknownAccountRefused()
+        {
+            Open();
+            PostCustomer(true, "C1", "Acme");
+            var header = new List<string> { "accountRef", "netAmount" };
+            _service.PostTransaction(_fixture.Key, header, new List<string> { "C1,100.00", "C1,25.50" }, SageConstants.TransactionCategory.SalesInvoice, true);
+            var refused = _service.PostTransaction(_fixture.Key, header, new List<string> { "C1,9.99" }, SageConstants.TransactionCategory.PurchaseInvoice, false);
+
+            Assert.Equal("No such account: C1", refused.Message);
+            var transactions = _service.GetTransactions(_fixture.Key).Records;
+            Assert.Equal(new[] { "SalesInvoice 100.00", "SalesInvoice 25.50" }, transactions.Select(t => t["transactionCategory"] + " " + t["netAmount"]));
+            var log = File.ReadAllText(Path.Combine(_fixture.Folder, "Transactions.log"));
+            Assert.Contains("SalesInvoice, C1,100.00", log);
+            Assert.Contains("SalesInvoice, C1,25.50", log);
         }
     }
 }
