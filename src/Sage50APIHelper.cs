@@ -75,9 +75,10 @@ namespace Sage50Helper
                 var transactions = _company.Read("transactions");
                 foreach (var item in itemArray)
                 {
+                    var values = item.Split(',');
                     var transaction = new Dictionary<string, string> { { "transactionCategory", transactionCategory.ToString() } };
                     for (int i = 0; i < headerColumns.Count; i++)
-                        transaction[headerColumns[i]] = item.Split(',')[i];
+                        transaction[headerColumns[i]] = values[i];
                     if (!accounts.Exists(a => a["accountRef"] == transaction["accountRef"]))
                         throw new Exception("No such account: " + transaction["accountRef"]);
                     transactions.Add(transaction);
