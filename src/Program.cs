@@ -41,6 +41,7 @@ namespace Sage50API
             Console.WriteLine("Contoso Sage 50 API started @ " + DateTime.Now.ToString());
             // Blocks the main thread so the host stays open; any key press ends the process.
             Console.Read();
+            GC.KeepAlive(timer);
         }
 
         /// <summary>
