@@ -1,6 +1,5 @@
 using Sage50Helper;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace Sage50API
 {
