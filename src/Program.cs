@@ -36,9 +36,9 @@ namespace Sage50API
             // Starting the idle clock at open gives an unused service a full hour before the timer
             // shuts it down.
             Sage50APIHelper.LastActivity = DateTime.Now;
-            Timer timer = new Timer((o) => TimerElapsed(o), null, 0, 60000);
+            Timer timer = new Timer(TimerElapsed, null, 0, 60000);
 
-            Console.WriteLine("Contoso Sage 50 API started @ " + DateTime.Now.ToString());
+            Console.WriteLine("Contoso Sage 50 API started @ " + DateTime.Now);
             // Blocks the main thread so the host stays open; any key press ends the process.
             Console.Read();
             GC.KeepAlive(timer);
@@ -50,8 +50,8 @@ namespace Sage50API
         public static IService GetService()
         {
             var endpoint = new EndpointAddress("net.tcp://localhost:5000/Sage50API");
-            var channel = new System.ServiceModel.ChannelFactory<IService>(_netTcpBinding, endpoint);
-            return channel.CreateChannel();
+            var channelFactory = new ChannelFactory<IService>(_netTcpBinding, endpoint);
+            return channelFactory.CreateChannel();
         }
 
         private static void TimerElapsed(object o)
